@@ -169,7 +169,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             {
                 // Checked before the IMultiValueContainer test, so a choice multi-value container
                 // takes the choice path even if it also implements that interface.
-                if (((ContainerBase)container).ContainerType.Equals(EnumContainerType.ChoiceMultiValue))
+                if (((ContainerBase)container).ContainerType.Equals(EnumContainerType.ChoiceContainer))
                 {
                     ExportChoiceMultiValueContainer(container, containerHelper);
                 }

@@ -12,6 +12,7 @@ using torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImport
 using torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImportExport.Messages;
 using StringAttribute = torneTec.SystemDesk.Entities.EntityFoundation.CustomAttributes.StringAttribute;
 using EntityFileAttribute = torneTec.SystemDesk.Entities.EntityFoundation.CustomAttributes.CustomFileAttribute;
+using Module = torneTec.CmnEcuConfigBaseServices.Module;
 
 
 namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImportExport
@@ -613,7 +614,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                 string definitionRefKey = referenceValue.DefinitionReference.ToString().ToLower();
                 string oriDefinitionRef = referenceValue.DefinitionReference.ToString();
 
-                if (referenceValue.ReferenceType == ReferenceTypeEnum.INSTANCE_REFERENCE ||
+                if (referenceValue.ReferenceType == ReferenceTypeEnum.InstanceRef ||
                     referenceValue.ReferenceType == ReferenceTypeEnum.VARIATION_POINT_PROXY ||
                     referenceValue.ReferenceType == ReferenceTypeEnum.VARIATION_POINT)
                 {

@@ -9,7 +9,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
     public class NoReferenceErrorMessage : RawMessage
     {
         public NoReferenceErrorMessage(string referencePath)
-            : base(Severity.Error)
+            : base(Severity.ERROR)
         {
             this.ModuleName = "WrapperEntityImportExport";
             this.MainModuleNumber = 100;
@@ -17,7 +17,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             // Codes 1017, 1018 and 1019 distinguish the three messages; the module name and module
             // numbers are shared, so changing one class's codes alone keeps them apart.
             this.MessageCode = 1017;
-            this.DialogFormat = DialogFormat.Message;
+            this.DialogFormat = DialogFormat.FORMAT_INTERNAL;
             this.AddParameter(referencePath);
         }
     }
@@ -28,13 +28,13 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
     public class NoPathReferenceErrorMessage : RawMessage
     {
         public NoPathReferenceErrorMessage(string referencePath)
-            : base(Severity.Error)
+            : base(Severity.ERROR)
         {
             this.ModuleName = "WrapperEntityImportExport";
             this.MainModuleNumber = 100;
             this.SubModuleNumber = 1440;
             this.MessageCode = 1018;
-            this.DialogFormat = DialogFormat.Message;
+            this.DialogFormat = DialogFormat.FORMAT_INTERNAL;
             this.AddParameter(referencePath);
         }
     }
@@ -45,13 +45,13 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
     public class AbsolutePathErrorMessage : RawMessage
     {
         public AbsolutePathErrorMessage(string referencePath)
-            : base(Severity.Error)
+            : base(Severity.ERROR)
         {
             this.ModuleName = "WrapperEntityImportExport";
             this.MainModuleNumber = 100;
             this.SubModuleNumber = 1440;
             this.MessageCode = 1019;
-            this.DialogFormat = DialogFormat.Message;
+            this.DialogFormat = DialogFormat.FORMAT_INTERNAL;
             this.AddParameter(referencePath);
         }
     }

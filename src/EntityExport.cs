@@ -301,15 +301,13 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
 
                     choiceTypeContainer.IsChoiceContainer = true;
                     string desc = Reflector.GetProperty(container, "Description") as string;
-                    // Assumes the existing Description and Author are non-null. A null value
-                    // throws and is reported through the catch below.
-                    if (desc != null && !choiceTypeContainer.Description.Equals(desc.ToString(), StringComparison.InvariantCulture))
+                    if (desc != null && (choiceTypeContainer.Description == null || !choiceTypeContainer.Description.Equals(desc.ToString(), StringComparison.InvariantCulture)))
                     {
                         choiceTypeContainer.Description = desc.ToString();
                     }
 
                     string author = ((ContainerBase)container).Author;
-                    if (!string.IsNullOrEmpty(author) && !choiceTypeContainer.Author.Equals(author, StringComparison.InvariantCulture))
+                    if (!string.IsNullOrEmpty(author) && (choiceTypeContainer.Author == null || !choiceTypeContainer.Author.Equals(author, StringComparison.InvariantCulture)))
                     {
                         choiceTypeContainer.Author = author;
                     }
@@ -323,9 +321,10 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             }
             catch
             {
-                // This catch adds no warning. If choice stayed null, the choice.ToString() call in
-                // the loop below throws outside any handler.
+                // If choice stayed null, the choice.ToString() call in the loop below throws
+                // outside any handler.
                 EntityImportExportBase.SendMessage(new ExportChoiceMulitValueContainerErrorMessage());
+                EntityImportExportBase.Result.Warnings++;
             }
             
 

@@ -210,7 +210,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             EcuConfigurationContainer ent_container = null;
 
             // On failure, a warning is counted and processing continues. If GetOrCreateContainer
-            // itself threw, ent_container stays null for the steps below.
+            // itself threw, ent_container stays null and the container is skipped.
             try
             {
                 /* set container name properties */
@@ -248,6 +248,11 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             {
                 EntityImportExportBase.SendMessage(new ExportSubContainerErrorMessage());
                 EntityImportExportBase.Result.Warnings++;
+            }
+
+            if (ent_container == null)
+            {
+                return null;
             }
 
             ExportParametersAndReferences(container, ent_container);
@@ -321,8 +326,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             }
             catch
             {
-                // If choice stayed null, the choice.ToString() call in the loop below throws
-                // outside any handler.
+                // If choice stayed null, no child matches in the loop below.
                 EntityImportExportBase.SendMessage(new ExportChoiceMulitValueContainerErrorMessage());
                 EntityImportExportBase.Result.Warnings++;
             }
@@ -336,7 +340,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
 
                     // String.Equals here is ordinal and case-sensitive, so the short name must
                     // match the choice value exactly.
-                    if (shortName.Equals(choice.ToString()) && item is ContainerBase)
+                    if (shortName.Equals(choice?.ToString()) && item is ContainerBase)
                     {
                         if (AutosarVersion.CompareTo("3.0.0") >= 0)
                         {                            

@@ -608,9 +608,8 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             {
                 #region direct reference
                 PropertyInfo propertyInfo = null;
-                // Reads ValueReference before the null check below, so a missing value reference
-                // throws here.
-                string valueString = referenceValue.ValueReference.TargetPath;
+                // A missing value reference leaves no path.
+                string valueString = referenceValue.ValueReference?.TargetPath;
                 string definitionRefKey = referenceValue.DefinitionReference.ToString().ToLower();
                 string oriDefinitionRef = referenceValue.DefinitionReference.ToString();
 

@@ -124,5 +124,12 @@ public class ExportTests
         var reference = configuration.Container[1].ReferenceValues.Single();
         Assert.Equal("/Configs/Nowhere", reference.ValueReference.TargetPath);
         Assert.Null(reference.ValueReference.TargetObject);
+
+        // A choice container without its choice property is reported, and the rest is exported.
+        module = NewModule();
+        typeof(ContainerBase).GetProperty(nameof(ContainerBase.ChoiceEnumPropertyName))!.SetValue(module.Transport, "ChoiceMissing");
+        Assert.Equal(EnumImportExportResult.Warning, EntityExport.Export(configuration, module));
+        Assert.Equal(1, module.ImportExportResult.Warnings);
+        Assert.Equal(new[] { "General", "ChannelA", "ChannelB" }, configuration.Container.Select(c => c.Name));
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Xml.Serialization;
 using torneTec.SystemDesk.Entities.EcuConfigurations;
 using torneTec.SystemDesk.Entities.EcuConfigurations.Core;
 using torneTec.SystemDesk.Entities.EntityFoundation;
@@ -306,9 +305,9 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
 
                     choiceTypeContainer.IsChoiceContainer = true;
                     string desc = Reflector.GetProperty(container, "Description") as string;
-                    if (desc != null && (choiceTypeContainer.Description == null || !choiceTypeContainer.Description.Equals(desc.ToString(), StringComparison.InvariantCulture)))
+                    if (desc != null && (choiceTypeContainer.Description == null || !choiceTypeContainer.Description.Equals(desc, StringComparison.InvariantCulture)))
                     {
-                        choiceTypeContainer.Description = desc.ToString();
+                        choiceTypeContainer.Description = desc;
                     }
 
                     string author = ((ContainerBase)container).Author;
@@ -393,7 +392,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
 
             foreach (CmnEcuConfigBaseServices.CustomStringAttribute attribut in userAttributes.CustomStringAttributes)
             {
-                if ((bool)entity.CheckAddNewCustomStringAttribute())
+                if (entity.CheckAddNewCustomStringAttribute())
                 {
                     if (entity.CustomStringAttributes == null)
                     {
@@ -408,7 +407,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
 
             foreach (CmnEcuConfigBaseServices.CustomFileAttribute attribut in userAttributes.CustomFileAttributes)
             {
-                if ((bool)entity.CheckAddNewCustomFileAttribute())
+                if (entity.CheckAddNewCustomFileAttribute())
                 {
                     // Checks CustomStringAttributes, not the file list, to decide whether
                     // initialization is needed.
@@ -602,9 +601,6 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
         {
             try
             {
-                string shortName = string.Empty;
-                string typeInfo = container.GetName();
-
                 Dictionary<Guid, ReferenceValue> currentParameterValueList = new Dictionary<Guid, ReferenceValue>(ecuConfigurationContainer.ReferenceValues.Count);
                 foreach (ReferenceValue entityParameter in ecuConfigurationContainer.ReferenceValues)
                 {
@@ -692,9 +688,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                     }
 
 
-                    ReferenceValue newEntityParameter = null;
-
-                    newEntityParameter = ecuConfigurationContainer.AddNewReferenceValue(definitionRef.Text);
+                    ReferenceValue newEntityParameter = ecuConfigurationContainer.AddNewReferenceValue(definitionRef.Text);
                     newEntityParameter.ReferenceType = refType;
 
                     // Links the wrapper item to the new entity reference so the next export
@@ -765,7 +759,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             catch (System.Exception)
             {
                 EntityImportExportBase.SendMessage(new SetReferenceValueErrorMessage(
-                    (wrapperParameter.PropertyName)));
+                    wrapperParameter.PropertyName));
                 EntityImportExportBase.Result.Warnings++;
             }
         }

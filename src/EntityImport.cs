@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
@@ -104,7 +103,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                     : null;
 
             // import custom attributes
-            ImportCustomAttributes(moduleConfiguration, module as Module);
+            ImportCustomAttributes(moduleConfiguration, baseModule);
 
             // import module container and sub-containers, as well as parameters and reference values
             ImportModuleContainers(moduleConfiguration, module, fullImport);
@@ -456,7 +455,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                                     if (isList)
                                     {
                                         ImportExportBase.AddListParameter(
-                                            moduleContainer, (System.Reflection.PropertyInfo) propertyInfo,
+                                            moduleContainer, propertyInfo,
                                             valueString,
                                             parameterValue.Id);
                                     }
@@ -472,7 +471,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                                     if (isList)
                                     {
                                         ImportExportBase.AddListParameter(
-                                            moduleContainer, (System.Reflection.PropertyInfo) propertyInfo,
+                                            moduleContainer, propertyInfo,
                                             valueString,
                                             parameterValue.Id);
                                     }
@@ -488,7 +487,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                                     if (isList)
                                     {
                                         ImportExportBase.AddListParameter(
-                                            moduleContainer, (System.Reflection.PropertyInfo) propertyInfo,
+                                            moduleContainer, propertyInfo,
                                             valueString,
                                             parameterValue.Id);
                                     }
@@ -513,7 +512,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                                     if (isList)
                                     {
                                         ImportExportBase.AddListParameter(
-                                            moduleContainer, (System.Reflection.PropertyInfo) propertyInfo,
+                                            moduleContainer, propertyInfo,
                                             valueString,
                                             parameterValue.Id);
                                     }
@@ -528,7 +527,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                                     if (isList)
                                     {
                                         ImportExportBase.AddListParameter(
-                                            moduleContainer, (System.Reflection.PropertyInfo)propertyInfo,
+                                            moduleContainer, propertyInfo,
                                             valueString,
                                             parameterValue.Id);
                                     }

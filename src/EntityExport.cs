@@ -206,10 +206,10 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
         /// </summary>
         private static EcuConfigurationContainer ExportContainerBase(IContainerHome container, EntityContainer containerHelper, string definitionRef)
         {
-            EcuConfigurationContainer ent_container = null;
+            EcuConfigurationContainer entityContainer = null;
 
             // On failure, a warning is counted and processing continues. If GetOrCreateContainer
-            // itself threw, ent_container stays null and the container is skipped.
+            // itself threw, entityContainer stays null and the container is skipped.
             try
             {
                 /* set container name properties */
@@ -217,22 +217,22 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                 // Recorded as required by the caller's definition ref, so RemoveUnusedContainer
                 // keeps it. For choice children this ref is the choice-specific one built by the
                 // caller.
-                ent_container = GetOrCreateContainer(containerHelper, (ContainerBase)container);
-                ent_container.TrySetDescription(desc);
+                entityContainer = GetOrCreateContainer(containerHelper, (ContainerBase)container);
+                entityContainer.TrySetDescription(desc);
 
                 string uuid = ((ContainerBase)container).AutosarUuid;
                 if (!string.IsNullOrEmpty(uuid))
                 {
-                    ent_container.TrySetAutosarUUID(uuid);
+                    entityContainer.TrySetAutosarUUID(uuid);
                 }
 
                 string author = ((ContainerBase)container).Author;
                 if (!string.IsNullOrEmpty(author))
                 {
-                    ent_container.TrySetAuthor(author);
+                    entityContainer.TrySetAuthor(author);
                 }
 
-                ExportCustomAttributes((ContainerBase)container, ent_container);
+                ExportCustomAttributes((ContainerBase)container, entityContainer);
 
                 // Looked up first in the plain sub-container map, then in the choice map. The
                 // entity is added to the first list found, so a ref that is in neither is created
@@ -240,7 +240,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                 if (containerHelper.RequiredSubContainers.TryGetValue(definitionRef, out List<EcuConfigurationContainer> entitySubContainers)
                     || containerHelper.RequiredChoiceContainers.TryGetValue(definitionRef, out entitySubContainers))
                 {
-                    entitySubContainers.Add(ent_container);
+                    entitySubContainers.Add(entityContainer);
                 }
             }
             catch
@@ -249,15 +249,15 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                 EntityImportExportBase.Result.Warnings++;
             }
 
-            if (ent_container == null)
+            if (entityContainer == null)
             {
                 return null;
             }
 
-            ExportParametersAndReferences(container, ent_container);
+            ExportParametersAndReferences(container, entityContainer);
 
             /* Export all child containers and all child components. */
-            EntityContainer childContainerHelper = new EntityContainer(ent_container, container);
+            EntityContainer childContainerHelper = new EntityContainer(entityContainer, container);
             // The child helper is built from this wrapper, so only definition refs declared on
             // this container are accepted one level down.
             ExportContainerList(container.Containers, childContainerHelper);            
@@ -265,7 +265,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             /* Remove all not used containers (not referenced by the wrapper module). */
             RemoveUnusedContainer(childContainerHelper);
 
-            return ent_container;
+            return entityContainer;
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             entity.ClearCustomStringAttributes();
             entity.ClearCustomFileAttributes();
 
-            foreach (CmnEcuConfigBaseServices.CustomStringAttribute attribut in userAttributes.CustomStringAttributes)
+            foreach (CmnEcuConfigBaseServices.CustomStringAttribute attribute in userAttributes.CustomStringAttributes)
             {
                 if (entity.CheckAddNewCustomStringAttribute())
                 {
@@ -400,12 +400,12 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                     }
 
                     var newAttribute = entity.AddNewCustomStringAttribute();
-                    newAttribute.Name = attribut.Name;
-                    newAttribute.AttributeValue = attribut.Value;
+                    newAttribute.Name = attribute.Name;
+                    newAttribute.AttributeValue = attribute.Value;
                 }
             }
 
-            foreach (CmnEcuConfigBaseServices.CustomFileAttribute attribut in userAttributes.CustomFileAttributes)
+            foreach (CmnEcuConfigBaseServices.CustomFileAttribute attribute in userAttributes.CustomFileAttributes)
             {
                 if (entity.CheckAddNewCustomFileAttribute())
                 {
@@ -417,8 +417,8 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
                     }
 
                     var newAttribute = entity.AddNewCustomFileAttribute();
-                    newAttribute.Name = attribut.Name;
-                    newAttribute.AttributeValue = attribut.AttributeValue;
+                    newAttribute.Name = attribute.Name;
+                    newAttribute.AttributeValue = attribute.AttributeValue;
                 }
             }
         }
@@ -792,31 +792,31 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
         /// </summary>
         private static EcuConfigurationContainer GetOrCreateContainer(EntityContainer containerHelper, ContainerBase container)
         {
-            EcuConfigurationContainer entity_container;
+            EcuConfigurationContainer entityContainer;
             if (container.SourceGuid != Guid.Empty)
             {
-                entity_container = containerHelper.SubContainers.FirstOrDefault(p => p.Id == container.SourceGuid);
-                if (entity_container != null)
+                entityContainer = containerHelper.SubContainers.FirstOrDefault(p => p.Id == container.SourceGuid);
+                if (entityContainer != null)
                 {
                     // Set the name to the container item name. 
                     // The name can be different in case of a choice container wrapper pattern (for each AR version).
-                    entity_container.TrySetName(container.GetName());
+                    entityContainer.TrySetName(container.GetName());
                 }
             }
             else
             {
-                entity_container = containerHelper.SubContainers.FirstOrDefault(p => p.Name == container.GetName());
+                entityContainer = containerHelper.SubContainers.FirstOrDefault(p => p.Name == container.GetName());
             }
 
-            if (entity_container == null)
+            if (entityContainer == null)
             {
                 // A new container is not linked back to the wrapper's SourceGuid here, so later
                 // exports match it again by name.
-                entity_container = containerHelper.AddNewContainer(container.DefinitionReference);
-                entity_container.TrySetName(container.GetName());
+                entityContainer = containerHelper.AddNewContainer(container.DefinitionReference);
+                entityContainer.TrySetName(container.GetName());
             }
 
-            return entity_container;
+            return entityContainer;
         }
 
         /// <summary>

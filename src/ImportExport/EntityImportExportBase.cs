@@ -85,20 +85,20 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             }
 
             INamedEntity namedEntity;
-            foreach (KeyValuePair<ReferenceValue, string> nevp in referenceValues)
+            foreach (KeyValuePair<ReferenceValue, string> reference in referenceValues)
             {
-                namedEntity = ResolveReference(nevp.Key, nevp.Value);
+                namedEntity = ResolveReference(reference.Key, reference.Value);
                 // An unresolved path leaves the existing target untouched instead of clearing it.
                 if (namedEntity != null)
                 {
-                    nevp.Key.ValueReference.TargetObject = namedEntity;
+                    reference.Key.ValueReference.TargetObject = namedEntity;
                 }
 
                 if (moduleManager != null)
                 {
                     // Runs even when resolution failed, so the module manager is given the path
                     // with a null target.
-                    moduleManager.AddInstanceRefTargetObject(nevp.Value, namedEntity);
+                    moduleManager.AddInstanceRefTargetObject(reference.Value, namedEntity);
                 }
             }
         }

@@ -302,7 +302,7 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
             // choice container.
             if (choiceContainer != null)
             {
-                #region set properies of the choice container
+                #region set properties of the choice container
                 // A name with no matching property yields null and the alternative is skipped.
                 container = Reflector.GetProperty(container, choiceContainer);
                 if (container != null)

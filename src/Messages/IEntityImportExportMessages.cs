@@ -9,8 +9,8 @@ namespace torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityIm
     {
         /// <summary>
         /// All messages in this file share module name, main module number 100 and submodule number
-        /// 1440, and are told apart only by MessageCode. Codes run without gaps from 1000 to 1016,
-        /// so a new message should take 1017 and must not reuse an existing code.
+        /// 1440, and are told apart only by MessageCode. Codes run without gaps from 1000 to 1016
+        /// here and go on to 1019 in Messages.cs, so a new message must not reuse an existing code.
         /// </summary>
         public StartImportInfoMessage()
             : base(Severity.INFO)
